@@ -181,7 +181,7 @@ namespace MitsubishiFX3UEthernet
                 {
                     lock (EditLock)
                     {
-                        blockReaders.Add(new BlockReader(this.DeviceID, this.ChannelName, this.ChannelAddress, clients, ipAddress, port, (int)SendReceiveTimeout, (int)BlockDelayTime, blockSetting));
+                        blockReaders.Add(new BlockReader(this.DeviceID, this.ChannelName, this.ChannelAddress, clients, ipAddress, port, (int)SendReceiveTimeout, (int)BlockDelayTime, blockSetting) { DeviceName = this.DeviceName });
                     }
                 }
 
@@ -235,7 +235,7 @@ namespace MitsubishiFX3UEthernet
                 {
                     lock (EditLock)
                     {
-                        blockReaders.Add(new BlockReader(this.DeviceID, this.ChannelName, this.ChannelAddress, clients, ipAddress, port, (int)SendReceiveTimeout, (int)BlockDelayTime, blockSetting));
+                        blockReaders.Add(new BlockReader(this.DeviceID, this.ChannelName, this.ChannelAddress, clients, ipAddress, port, (int)SendReceiveTimeout, (int)BlockDelayTime, blockSetting) { DeviceName = this.DeviceName });
                     }
                 }
 

@@ -91,6 +91,8 @@ namespace MitsubishiFX3UEthernet
                 this.BlockSetting = blockSetting;
             } 
             this.ReadRanges = new List<ReadRange>();
+            // The new blocks hold nothing yet, so the next ReadBlock polls them at once.
+            this.LastReadTime = DateTime.MinValue;
             // A null BlockSetting throws here. Each '/'-separated entry becomes one ReadRange, and
             // malformed entries are kept with IsValid false.
             string[] blockSettings = this.BlockSetting.Split('/');
@@ -321,9 +323,11 @@ namespace MitsubishiFX3UEthernet
                                         }
                                         else
                                         {
+                                            // Other channels number X/Y in true hexadecimal, so
+                                            // the point's offset in the block gives byte and bit.
                                             startBits = startIndex - readRange.From;
-                                            startBytes = startBits / 16;
-                                            bit_indexB = startBits % 16;
+                                            startBytes = startBits / 8;
+                                            bit_indexB = startBits % 8;
                                         }
                                         Console.WriteLine(String.Format("GetBit: {0} - {1} - {2}", readRange.ByteBuffer.Length, startBytes, bit_indexB));
                                         value = McHelper.GetBitAt(readRange.ByteBuffer, startBytes, bit_indexB) ? "1" : "0";
@@ -391,11 +395,12 @@ namespace MitsubishiFX3UEthernet
                                     if (dataType == "Bool")
                                     {
                                         _buffer = new byte[2];
-                                        // Aligns to an even 16-bit word pair. For example,
-                                        // startIndex 50 gives word 3, which is lowered to 2,
-                                        // giving address 32 (16 on FX3U) and reading one word.
+                                        // On FX3U, aligns to an even 16-bit word pair. For
+                                        // example, startIndex 50 gives word 3, which is lowered
+                                        // to 2, giving address 16. Other channels read the word
+                                        // that holds the point: 50 gives address 48.
                                         int StartIndex = startIndex / 16;
-                                        if (StartIndex % 2 == 1) StartIndex--;
+                                        if (StartIndex % 2 == 1 && ChannelAddress == "FX3U") StartIndex--;
                                         StartIndex *= 16;
                                         if (ChannelAddress == "FX3U") StartIndex /= 2;
                                         success = Client.ReadBlockDevice(plcDeviceType, StartIndex, 1, _buffer);
@@ -409,9 +414,11 @@ namespace MitsubishiFX3UEthernet
                                         {
                                             case "Bool":
                                                 // Chooses the byte within the word that was read:
-                                                // odd word indexes use the second byte. The bit is
-                                                // then taken modulo 8, so 50 gives byte 1, bit 2.
-                                                int bit_indexA = startIndex / 16;
+                                                // on FX3U odd word indexes use the second byte, so
+                                                // 50 gives byte 1; elsewhere points 8-15 of the word
+                                                // do, so 50 gives byte 0. The bit is then taken
+                                                // modulo 8: bit 2.
+                                                int bit_indexA = ChannelAddress == "FX3U" ? startIndex / 16 : startIndex % 16 / 8;
                                                 if (bit_indexA % 2 == 1)
                                                     bit_indexA = 1;
                                                 else
