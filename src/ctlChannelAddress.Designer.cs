@@ -31,7 +31,7 @@ namespace MitsubishiFX3UEthernet
             // cbPLCType
             // 
             this.cbPLCType.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.cbPLCType.Location = new System.Drawing.Point(100, 3);
+            this.cbPLCType.Location = new System.Drawing.Point(115, 3);
             this.cbPLCType.Name = "cbPLCType";
             this.cbPLCType.Size = new System.Drawing.Size(150, 21);
             this.cbPLCType.SelectedIndexChanged += new System.EventHandler(this.cbPLCType_SelectedIndexChanged);
@@ -41,7 +41,7 @@ namespace MitsubishiFX3UEthernet
             this.Controls.Add(this.lblPLCType);
             this.Controls.Add(this.cbPLCType);
             this.Name = "ctlChannelAddress";
-            this.Size = new System.Drawing.Size(260, 30);
+            this.Size = new System.Drawing.Size(275, 30);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

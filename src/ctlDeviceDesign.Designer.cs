@@ -40,7 +40,7 @@ namespace MitsubishiFX3UEthernet
             // 
             // txtDeviceName
             // 
-            this.txtDeviceName.Location = new System.Drawing.Point(100, 3);
+            this.txtDeviceName.Location = new System.Drawing.Point(115, 3);
             this.txtDeviceName.Name = "txtDeviceName";
             this.txtDeviceName.Size = new System.Drawing.Size(150, 20);
             this.txtDeviceName.TextChanged += new System.EventHandler(this.Field_Changed);
@@ -54,7 +54,7 @@ namespace MitsubishiFX3UEthernet
             // 
             // txtIpAddress
             // 
-            this.txtIpAddress.Location = new System.Drawing.Point(100, 29);
+            this.txtIpAddress.Location = new System.Drawing.Point(115, 29);
             this.txtIpAddress.Name = "txtIpAddress";
             this.txtIpAddress.Size = new System.Drawing.Size(150, 20);
             this.txtIpAddress.TextChanged += new System.EventHandler(this.Field_Changed);
@@ -68,7 +68,7 @@ namespace MitsubishiFX3UEthernet
             // 
             // txtPort
             // 
-            this.txtPort.Location = new System.Drawing.Point(100, 55);
+            this.txtPort.Location = new System.Drawing.Point(115, 55);
             this.txtPort.Name = "txtPort";
             this.txtPort.Size = new System.Drawing.Size(150, 20);
             this.txtPort.TextChanged += new System.EventHandler(this.Field_Changed);
@@ -82,7 +82,7 @@ namespace MitsubishiFX3UEthernet
             // 
             // txtTimeout
             // 
-            this.txtTimeout.Location = new System.Drawing.Point(100, 81);
+            this.txtTimeout.Location = new System.Drawing.Point(115, 81);
             this.txtTimeout.Name = "txtTimeout";
             this.txtTimeout.Size = new System.Drawing.Size(150, 20);
             this.txtTimeout.TextChanged += new System.EventHandler(this.Field_Changed);
@@ -96,7 +96,7 @@ namespace MitsubishiFX3UEthernet
             // 
             // txtBlockDelay
             // 
-            this.txtBlockDelay.Location = new System.Drawing.Point(100, 107);
+            this.txtBlockDelay.Location = new System.Drawing.Point(115, 107);
             this.txtBlockDelay.Name = "txtBlockDelay";
             this.txtBlockDelay.Size = new System.Drawing.Size(150, 20);
             this.txtBlockDelay.TextChanged += new System.EventHandler(this.Field_Changed);
@@ -110,7 +110,7 @@ namespace MitsubishiFX3UEthernet
             // 
             // txtBlockSetting
             // 
-            this.txtBlockSetting.Location = new System.Drawing.Point(100, 133);
+            this.txtBlockSetting.Location = new System.Drawing.Point(115, 133);
             this.txtBlockSetting.Name = "txtBlockSetting";
             this.txtBlockSetting.Size = new System.Drawing.Size(150, 20);
             this.txtBlockSetting.TextChanged += new System.EventHandler(this.Field_Changed);
@@ -130,7 +130,7 @@ namespace MitsubishiFX3UEthernet
             this.Controls.Add(this.lblBlockSetting);
             this.Controls.Add(this.txtBlockSetting);
             this.Name = "ctlDeviceDesign";
-            this.Size = new System.Drawing.Size(260, 163);
+            this.Size = new System.Drawing.Size(275, 163);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

@@ -36,7 +36,7 @@ namespace MitsubishiFX3UEthernet
             // 
             // txtTagName
             // 
-            this.txtTagName.Location = new System.Drawing.Point(100, 3);
+            this.txtTagName.Location = new System.Drawing.Point(115, 3);
             this.txtTagName.Name = "txtTagName";
             this.txtTagName.Size = new System.Drawing.Size(150, 20);
             this.txtTagName.TextChanged += new System.EventHandler(this.Field_Changed);
@@ -50,7 +50,7 @@ namespace MitsubishiFX3UEthernet
             // 
             // txtTagAddress
             // 
-            this.txtTagAddress.Location = new System.Drawing.Point(100, 29);
+            this.txtTagAddress.Location = new System.Drawing.Point(115, 29);
             this.txtTagAddress.Name = "txtTagAddress";
             this.txtTagAddress.Size = new System.Drawing.Size(150, 20);
             this.txtTagAddress.TextChanged += new System.EventHandler(this.Field_Changed);
@@ -73,7 +73,7 @@ namespace MitsubishiFX3UEthernet
             "Long",
             "Float",
             "Double"});
-            this.cbTagType.Location = new System.Drawing.Point(100, 55);
+            this.cbTagType.Location = new System.Drawing.Point(115, 55);
             this.cbTagType.Name = "cbTagType";
             this.cbTagType.Size = new System.Drawing.Size(150, 20);
             this.cbTagType.SelectedIndexChanged += new System.EventHandler(this.Field_Changed);
@@ -91,7 +91,7 @@ namespace MitsubishiFX3UEthernet
             this.cbClientAccess.Items.AddRange(new object[] {
             "Read Only",
             "Read/Write"});
-            this.cbClientAccess.Location = new System.Drawing.Point(100, 81);
+            this.cbClientAccess.Location = new System.Drawing.Point(115, 81);
             this.cbClientAccess.Name = "cbClientAccess";
             this.cbClientAccess.Size = new System.Drawing.Size(150, 20);
             this.cbClientAccess.SelectedIndexChanged += new System.EventHandler(this.Field_Changed);
@@ -107,7 +107,7 @@ namespace MitsubishiFX3UEthernet
             this.Controls.Add(this.lblClientAccess);
             this.Controls.Add(this.cbClientAccess);
             this.Name = "ctlTagDesign";
-            this.Size = new System.Drawing.Size(260, 111);
+            this.Size = new System.Drawing.Size(275, 111);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
