@@ -148,9 +148,7 @@ namespace MitsubishiFX3UEthernet
                 catch (SocketException)
                 {
                 }
-                tcpClient.Close();
-                tcpClient = null;
-                stream = null;
+                Close();
                 return null;
             }
         }
