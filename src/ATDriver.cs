@@ -162,11 +162,12 @@ namespace MitsubishiFX3UEthernet
                     clients.Remove(tempBlockReader.Client);
                 }
                 
-                // If only the block setting changed, the existing reader is reinitialised in
-                // place. DeviceId is updated first so that the DeviceID lookups below find it.
+                // If only the block setting, timeout or block delay changed, the existing reader is
+                // reinitialised in place. DeviceId is updated first so that the DeviceID lookups
+                // below find it.
                 iChannel = blockReaders.FindIndex(x => x.ChannelName == this.ChannelName
                 && x.DeviceName == this.DeviceName
-                && x.BlockSetting != blockSetting);
+                && x.DeviceId != this.DeviceID);
                 if (iChannel != -1)
                 {
                     lock (EditLock)

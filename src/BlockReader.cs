@@ -247,11 +247,11 @@ namespace MitsubishiFX3UEthernet
                     }
                     catch
                     {
-
+                        IsConnected = false;
                     }
                 }
-                // Marks every block stale when connecting fails, so Get falls through to returning
-                // false instead of serving old values.
+                // Marks every block stale when connecting fails or a read throws, so Get falls
+                // through to returning false instead of serving old values.
                 if (!IsConnected)
                 {
                     foreach (var readRange in ReadRanges)
@@ -282,13 +282,13 @@ namespace MitsubishiFX3UEthernet
                     try
                     {
                         McProtocolTcp.GetDeviceType(tagAddress, out PlcDeviceType plcDeviceType, out int startIndex, out int startIndexBits);
-                        // Bool gives a length of 0, so only the start address decides whether the
-                        // tag is in range.
+                        // Bool gives a length of 0; it takes one point when checking whether the
+                        // tag is in range, so the point just past a block is read directly.
                         uint dtWordLen = GetWordLen(dataType);
                         foreach (ReadRange readRange in this.ReadRanges)
                         {
                             if (!readRange.IsValid) continue;
-                            if (readRange.IsInRange(tagAddress, dtWordLen))
+                            if (readRange.IsInRange(tagAddress, Math.Max(dtWordLen, 1)))
                             {
                                 // A covering block that failed its last poll ends the lookup; no
                                 // direct read is tried.
@@ -312,14 +312,15 @@ namespace MitsubishiFX3UEthernet
                                     {
                                         int startBits = startIndex;
                                         int startBytes = 0, bit_indexB = 0;
-                                        // For FX3U the bit offset is taken from the raw start
-                                        // index, not relative to the block start, so the word
-                                        // index is absolute. For example, startIndex 35 gives word
-                                        // 2, bit 3.
+                                        // FX3U numbers X/Y in octal, 8 points to each hex group
+                                        // of 16 as in Write, and the block starts at point From.
+                                        // For example, startIndex 35 (X23) is point 19, so a
+                                        // block from point 16 gives byte 0, bit 3.
                                         if(ChannelAddress == "FX3U")
                                         {
-                                            startBytes = startBits / 16;
-                                            bit_indexB = startBits % 16;
+                                            startBits = startIndex / 16 * 8 + startIndex % 16 - readRange.From;
+                                            startBytes = startBits / 8;
+                                            bit_indexB = startBits % 8;
                                         }
                                         else
                                         {
@@ -725,10 +726,10 @@ namespace MitsubishiFX3UEthernet
                 {
                     if (ChannelAddress == "FX3U")
                     {
-                        // Compares a halved tag index against the block span in bits, since Count
-                        // is now in words after the X/Y conversion.
-                        return startIndex / 2 + dtWordLen <= this.From + this.Count * 16 + this.Count % 8
-                        && startIndex >= this.From;
+                        // Compares a halved tag index against the halved From and the block span
+                        // in bits, since Count is now in words after the X/Y conversion.
+                        return startIndex / 2 + dtWordLen <= this.From + this.Count * 16
+                        && startIndex / 2 >= this.From;
                     }
                     else
                     {

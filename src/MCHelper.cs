@@ -598,6 +598,7 @@ namespace MitsubishiFX3UEthernet
             var MilliSec1 = Value.Millisecond / 10;
             var MilliSec2 = Value.Millisecond % 10;
             if (Year > 1999) Year = Year - 2000;
+            else Year = Year - 1900;
             Buffer[Pos + 0] = ByteToBCD(Year);
             Buffer[Pos + 1] = ByteToBCD(Month);
             Buffer[Pos + 2] = ByteToBCD(Day);

@@ -49,16 +49,16 @@ namespace MitsubishiFX3UEthernet.Tests
         }
 
         [Theory]
-        [InlineData("FX3U", "23", 19)]
-        [InlineData("QnA Series", "1A", 26)]
-        public void ReadGivesEachTypeInsideAndOutsideTheBlocks(string channelAddress, string xyNumber, int point)
+        [InlineData("FX3U", "23", 19, 8, "60")]
+        [InlineData("QnA Series", "2A", 42, 16, "40")]
+        public void ReadGivesEachTypeInsideAndOutsideTheBlocks(string channelAddress, string xyNumber, int point, int pointOfX10, string pastTheBlock)
         {
             var simulator = new Simulator(0);
             Values.CopyTo(simulator.Words["D"], 0);
             Values.CopyTo(simulator.Words["D"], 100);
-            simulator.Bits["M"][3] = simulator.Bits["M"][103] = true;
-            simulator.Bits["X"][point] = simulator.Bits["Y"][point] = true;
-            var driver = NewDriver(channelAddress, String.Format("127.0.0.1|{0}|1000|10|D-0-0-20/M-0-0-16/X-0-0-32", simulator.Port));
+            simulator.Bits["M"][3] = simulator.Bits["M"][103] = simulator.Bits["M"][16] = true;
+            simulator.Bits["X"][point] = simulator.Bits["Y"][point] = simulator.Bits["X"][pointOfX10] = true;
+            var driver = NewDriver(channelAddress, String.Format("127.0.0.1|{0}|1000|10|D-0-0-20/M-0-0-16/X-0-20-32", simulator.Port));
 
             foreach (int head in new[] { 0, 100 })
             {
@@ -71,10 +71,13 @@ namespace MitsubishiFX3UEthernet.Tests
                 Assert.Equal("1", Read(driver, "M" + (head + 3), "Bool"));
                 Assert.Equal("0", Read(driver, "M" + (head + 4), "Bool"));
             }
-            // X lies in a cached block, Y is read directly.
+            // The point just past a block is read directly.
+            Assert.Equal("1", Read(driver, "M16", "Bool"));
+            Assert.Equal("0", Read(driver, "X" + pastTheBlock, "Bool"));
+            // X lies in a cached block from X20, Y is read directly, and so is X10 below the block.
             Assert.Equal("1", Read(driver, "X" + xyNumber, "Bool"));
             Assert.Equal("1", Read(driver, "Y" + xyNumber, "Bool"));
-            Assert.Equal("0", Read(driver, "X10", "Bool"));
+            Assert.Equal("1", Read(driver, "X10", "Bool"));
             Assert.Equal("0", Read(driver, "Y10", "Bool"));
             driver.Dispose();
         }
