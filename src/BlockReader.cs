@@ -319,17 +319,16 @@ namespace MitsubishiFX3UEthernet
                                         if(ChannelAddress == "FX3U")
                                         {
                                             startBits = startIndex / 16 * 8 + startIndex % 16 - readRange.From;
-                                            startBytes = startBits / 8;
-                                            bit_indexB = startBits % 8;
                                         }
                                         else
                                         {
                                             // Other channels number X/Y in true hexadecimal, so
-                                            // the point's offset in the block gives byte and bit.
+                                            // the point's offset in the block is the tag's offset.
                                             startBits = startIndex - readRange.From;
-                                            startBytes = startBits / 8;
-                                            bit_indexB = startBits % 8;
                                         }
+                                        // The point's offset in the block gives byte and bit.
+                                        startBytes = startBits / 8;
+                                        bit_indexB = startBits % 8;
                                         Console.WriteLine(String.Format("GetBit: {0} - {1} - {2}", readRange.ByteBuffer.Length, startBytes, bit_indexB));
                                         value = McHelper.GetBitAt(readRange.ByteBuffer, startBytes, bit_indexB) ? "1" : "0";
                                         return true;
