@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
-using System.Net.NetworkInformation;
 
 namespace MitsubishiFX3UEthernet
 {

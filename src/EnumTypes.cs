@@ -1,5 +1,3 @@
-using System.Security.AccessControl;
-
 namespace MitsubishiFX3UEthernet
 {
     /// <summary>
