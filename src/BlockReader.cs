@@ -346,8 +346,7 @@ namespace MitsubishiFX3UEthernet
                                                 value = McHelper.GetIntAt(readRange.ByteBuffer, index * 2, ByteOrder.DCAB).ToString();
                                                 return true;
                                             case "DWord":
-                                                uint _value = McHelper.GetDWordAt(readRange.ByteBuffer, index * 2, ByteOrder.DCAB);
-                                                value = _value.ToString();
+                                                value = McHelper.GetDWordAt(readRange.ByteBuffer, index * 2, ByteOrder.DCAB).ToString();
                                                 return true;
                                             case "Float":
                                                 value = McHelper.GetRealAt(readRange.ByteBuffer, index * 2, ByteOrder.DCAB).ToString();
@@ -433,8 +432,7 @@ namespace MitsubishiFX3UEthernet
                                                 value = McHelper.GetIntAt(_buffer, 0, ByteOrder.DCAB).ToString();
                                                 return true;
                                             case "DWord":
-                                                uint _value = McHelper.GetDWordAt(_buffer, 0, ByteOrder.DCAB);
-                                                value = _value.ToString();
+                                                value = McHelper.GetDWordAt(_buffer, 0, ByteOrder.DCAB).ToString();
                                                 return true;
                                             case "Float":
                                                 value = McHelper.GetRealAt(_buffer, 0, ByteOrder.DCAB).ToString();
@@ -681,8 +679,7 @@ namespace MitsubishiFX3UEthernet
                                 // For X/Y, Count is a number of bits, turned into whole 16-bit
                                 // words. For example, 20 bits gives 2 + 1, rounded up to 4 bytes,
                                 // and Count becomes 2 words.
-                                int ByteCount = 2;
-                                ByteCount = Count / 16;
+                                int ByteCount = Count / 16;
                                 ByteCount *= 2;
                                 if (Count % 16 > 0) ByteCount++;
                                 if (ByteCount % 2 == 1) ByteCount++;

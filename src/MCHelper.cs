@@ -67,7 +67,7 @@ namespace MitsubishiFX3UEthernet
         /// </summary>
         public static int GetSIntAt(byte[] Buffer, int Pos)
         {
-            int value = (int)Buffer[Pos];
+            int value = Buffer[Pos];
             if (value < 128)
                 return value;
             else
@@ -436,7 +436,7 @@ namespace MitsubishiFX3UEthernet
 
         public static void SetByteAt(byte[] Buffer, int Pos, byte Value)
         {
-            Buffer[Pos] = (byte)Value;
+            Buffer[Pos] = Value;
         }
 
         /// <summary>
