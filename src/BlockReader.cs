@@ -39,7 +39,7 @@ namespace MitsubishiFX3UEthernet
         /// </summary>
         public McProtocolTcp Client { get => clients.FirstOrDefault(x => x.IpAddress == this.IpAddress && x.PortNumber == this.Port); }
         public List<ReadRange> ReadRanges { get; set; }
-        public bool IsReadBlockSuceess { get; set; }
+        public bool IsReadBlockSuccess { get; set; }
         public DateTime LastConnectTime { get; set; }
         /// <summary>
         /// Used both as the connection-attempt count and as the per-block read retry count.
@@ -309,7 +309,7 @@ namespace MitsubishiFX3UEthernet
                                     if (dataType == "Bool")
                                     {
                                         int startBits = startIndex;
-                                        int startBytes = 0, bit_indexB = 0;
+                                        int startBytes = 0, bit_index = 0;
                                         // FX3U numbers X/Y in octal, 8 points to each hex group
                                         // of 16 as in Write, and the block starts at point From.
                                         // For example, startIndex 35 (X23) is point 19, so a
@@ -326,9 +326,9 @@ namespace MitsubishiFX3UEthernet
                                         }
                                         // The point's offset in the block gives byte and bit.
                                         startBytes = startBits / 8;
-                                        bit_indexB = startBits % 8;
-                                        Console.WriteLine(String.Format("GetBit: {0} - {1} - {2}", readRange.ByteBuffer.Length, startBytes, bit_indexB));
-                                        value = McHelper.GetBitAt(readRange.ByteBuffer, startBytes, bit_indexB) ? "1" : "0";
+                                        bit_index = startBits % 8;
+                                        Console.WriteLine(String.Format("GetBit: {0} - {1} - {2}", readRange.ByteBuffer.Length, startBytes, bit_index));
+                                        value = McHelper.GetBitAt(readRange.ByteBuffer, startBytes, bit_index) ? "1" : "0";
                                         return true;
                                     }
                                     // Word data uses the offset from the block start in words. The
@@ -396,11 +396,11 @@ namespace MitsubishiFX3UEthernet
                                         // example, startIndex 50 gives word 3, which is lowered
                                         // to 2, giving address 16. Other channels read the word
                                         // that holds the point: 50 gives address 48.
-                                        int StartIndex = startIndex / 16;
-                                        if (StartIndex % 2 == 1 && ChannelAddress == "FX3U") StartIndex--;
-                                        StartIndex *= 16;
-                                        if (ChannelAddress == "FX3U") StartIndex /= 2;
-                                        success = Client.ReadBlockDevice(plcDeviceType, StartIndex, 1, _buffer);
+                                        int readFrom = startIndex / 16;
+                                        if (readFrom % 2 == 1 && ChannelAddress == "FX3U") readFrom--;
+                                        readFrom *= 16;
+                                        if (ChannelAddress == "FX3U") readFrom /= 2;
+                                        success = Client.ReadBlockDevice(plcDeviceType, readFrom, 1, _buffer);
                                     }
                                     else
                                         success = Client.ReadBlockDevice(plcDeviceType, startIndexBits, (int)dtWordLen, _buffer);
@@ -415,15 +415,15 @@ namespace MitsubishiFX3UEthernet
                                                 // 50 gives byte 1; elsewhere points 8-15 of the word
                                                 // do, so 50 gives byte 0. The bit is then taken
                                                 // modulo 8: bit 2.
-                                                int bit_indexA = ChannelAddress == "FX3U" ? startIndex / 16 : startIndex % 16 / 8;
-                                                if (bit_indexA % 2 == 1)
-                                                    bit_indexA = 1;
+                                                int byte_index = ChannelAddress == "FX3U" ? startIndex / 16 : startIndex % 16 / 8;
+                                                if (byte_index % 2 == 1)
+                                                    byte_index = 1;
                                                 else
-                                                    bit_indexA = 0;
+                                                    byte_index = 0;
 
                                                 int bit_index = startIndex % 16;
                                                 bit_index %= 8;
-                                                value = McHelper.GetBitAt(_buffer, bit_indexA, bit_index) ? "1" : "0";
+                                                value = McHelper.GetBitAt(_buffer, byte_index, bit_index) ? "1" : "0";
                                                 return true;
                                             case "Word":
                                                 value = McHelper.GetWordAt(_buffer, 0, ByteOrder.DCAB).ToString();

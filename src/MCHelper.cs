@@ -397,7 +397,7 @@ namespace MitsubishiFX3UEthernet
 
         }
 
-        public static void SetULintAt(byte[] Buffer, int Pos, UInt64 Value, ByteOrder byteOrder = ByteOrder.DCAB)
+        public static void SetULIntAt(byte[] Buffer, int Pos, UInt64 Value, ByteOrder byteOrder = ByteOrder.DCAB)
         {
             switch (byteOrder)
             {
@@ -470,7 +470,7 @@ namespace MitsubishiFX3UEthernet
 
         public static void SetLWordAt(byte[] Buffer, int Pos, UInt64 Value, ByteOrder byteOrder = ByteOrder.DCAB)
         {
-            SetULintAt(Buffer, Pos, Value, byteOrder);
+            SetULIntAt(Buffer, Pos, Value, byteOrder);
         }
 
         #endregion
