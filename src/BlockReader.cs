@@ -308,8 +308,7 @@ namespace MitsubishiFX3UEthernet
                                     int index = startIndex - readRange.From;
                                     if (dataType == "Bool")
                                     {
-                                        int startBits = startIndex;
-                                        int startBytes = 0, bit_index = 0;
+                                        int startBits;
                                         // FX3U numbers X/Y in octal, 8 points to each hex group
                                         // of 16 as in Write, and the block starts at point From.
                                         // For example, startIndex 35 (X23) is point 19, so a
@@ -325,8 +324,7 @@ namespace MitsubishiFX3UEthernet
                                             startBits = startIndex - readRange.From;
                                         }
                                         // The point's offset in the block gives byte and bit.
-                                        startBytes = startBits / 8;
-                                        bit_index = startBits % 8;
+                                        int startBytes = startBits / 8, bit_index = startBits % 8;
                                         Console.WriteLine(String.Format("GetBit: {0} - {1} - {2}", readRange.ByteBuffer.Length, startBytes, bit_index));
                                         value = McHelper.GetBitAt(readRange.ByteBuffer, startBytes, bit_index) ? "1" : "0";
                                         return true;
